@@ -234,7 +234,7 @@ public sealed class MsiCommandDialog : Form
 
     private void BtnHelpClick(object sender, EventArgs e)
     {
-        Utility.OpenWebSite(Utility.LinkTarget.HelpTopic, new string[] { Resources.AdvancedDialogHelpTopic });
+        Utility.OpenWebSite(Utility.LinkTarget.Help, new string[] { Resources.AdvancedDialogHelpTopic });
     }
 
     /// <summary>

@@ -122,7 +122,7 @@ namespace MsiWrapper
           file.Properties.System.Document.RevisionNumber.Value = Guid.NewGuid().ToString("B").ToUpper();
           file.Properties.System.Comment.Value = !string.IsNullOrWhiteSpace(settings.FilePropertyComment) ? settings.FilePropertyComment : settings.Comments;
           // Word count is 2, or 12 when install privileges are limited.
-          file.Properties.System.Document.WordCount.Value = 2 + (settings.InstallPrivileges == Settings.InstallPrivilegesMode.limited ? 10 : 0);
+          file.Properties.System.Document.WordCount.Value = 2 + (settings.InstallPrivileges == Settings.InstallPrivilegesEnum.Normal ? 10 : 0);
         }
 
         Console.WriteLine(@"Copy to destination...");
@@ -167,8 +167,7 @@ namespace MsiWrapper
           throw new PatchException($"The specified executable '{setupExecutable}' was not found.");
 
         debugHint = "Create the Windows Installer object";
-        var type = Type.GetTypeFromProgID("WindowsInstaller.Installer");
-        var installer = (Installer)Activator.CreateInstance(type);
+        var installer = (Installer)Microsoft.VisualBasic.Interaction.CreateObject("WindowsInstaller.Installer");
 
         debugHint = "Open the MSI";
         // Transacted mode: nothing is written to the file until Commit at the end, so an exception
@@ -340,7 +339,7 @@ namespace MsiWrapper
       {
         // The COM database is released and finalizers run before deletion, so any handles still
         // held on the temp files are let go first.
-        if (database != null) 
+        if (database != null && System.Runtime.InteropServices.Marshal.IsComObject(database))
           System.Runtime.InteropServices.Marshal.FinalReleaseComObject(database);
         GC.Collect();
         GC.WaitForPendingFinalizers();

@@ -66,7 +66,7 @@ namespace Mellator.License
       _OwnerChecksum = Utilities.HexToByteArray(keyAsString.Substring(30, 6));
     }
 
-    public string UserId
+    public string ProductCode
     {
       get
       {
@@ -89,7 +89,7 @@ namespace Mellator.License
       }
     }
 
-    public string VersionNo
+    public string Features
     {
       get
       {
@@ -172,8 +172,9 @@ namespace Mellator.License
       this._ProductSettings = bytes;
     }
 
-    public virtual bool IsValid()
+    public virtual bool IsValid
     {
+      get {
       try
       {
         if (_OwnerChecksum == null)
@@ -188,6 +189,7 @@ namespace Mellator.License
       catch
       {
         return false;
+      }
       }
     }
 

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-internal sealed class InputValidator
+internal sealed partial class InputValidator
 {
     /// <summary>
     /// Checks run in order (blank, then file missing, then extension); the first failure sets

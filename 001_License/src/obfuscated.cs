@@ -14,7 +14,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 
-internal sealed class InputValidator
+internal sealed partial class InputValidator
 {
 	public InputValidator()
 	{

@@ -61,9 +61,10 @@ public class SettingsTests
     {
       Executable = Path.Combine(Bin, "DummyExe.exe"), Comments = "kept",
       DetectProductName = PropertyDetection.DetectionType.Executable, DetectManufacturer = PropertyDetection.DetectionType.Executable,
-      DetectProductVersion = PropertyDetection.DetectionType.Executable,
+      DetectProductVersion = PropertyDetection.DetectionType.Executable, DetectIcon = PropertyDetection.DetectionType.Executable,
     };
     settings.DetectProperties();
+    Assert.Equal(32, PropertyDetection.Base64ToIcon(settings.IconFileName.Substring("base64:".Length)).Width);
     Assert.Equal("MSI Wrapper", settings.ProductName);
     Assert.Equal("Mellator", settings.Manufacturer);
     Assert.Equal("10.0.0.0", settings.ProductVersion);

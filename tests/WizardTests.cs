@@ -121,6 +121,32 @@ public class WizardTests
     }
   }
 
+  [Theory]
+  [InlineData(1, "New version {0} is available!")]
+  [InlineData(0, "This is the latest version.")]
+  public void StartsShowingWhatTheUpdateServerSays(int majorAhead, string message)
+  {
+    var own = new Version(AssemblyInfo.GetFileVersionInfo().ProductVersion);
+    var served = new Version(own.Major + majorAhead, own.Minor, own.Build, own.Revision);
+    using (var server = System.Diagnostics.Process.Start(Path.Combine(SettingsTests.Bin, "..", "stubs", "update-server"), served.ToString()))
+    {
+      try
+      {
+        for (var listening = false; !listening; System.Threading.Thread.Sleep(100))
+          using (var client = new System.Net.Sockets.TcpClient())
+            try { client.Connect("127.0.0.1", 443); listening = true; } catch (System.Net.Sockets.SocketException) { }
+        using (var form = Open())
+        {
+          var label = Get<LinkLabel>(form, "labelUpgradeWebsite");
+          for (var end = DateTime.Now.AddSeconds(10); DateTime.Now < end && !label.Visible;) Application.DoEvents();
+          Assert.True(label.Visible);
+          Assert.Equal(string.Format(message, served), label.Text);
+        }
+      }
+      finally { server.Kill(); }
+    }
+  }
+
   [Fact]
   public void ChoosingAnExecutableDefaultsTheMsiNameAndDetectsProperties()
   {

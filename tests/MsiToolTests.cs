@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using MsiWrapper;
@@ -7,14 +6,18 @@ using Xunit;
 
 public class MsiToolTests
 {
-  static string Tool(string program, string arguments)
+  static string Tool(string program, string arguments) => ProgramTests.Start(program, arguments).Output;
+
+  /// <summary>
+  /// A blank 16x16 icon as an .ico file's bytes.
+  /// </summary>
+  internal static byte[] IconBytes()
   {
-    var start = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
-    using (var process = Process.Start(start))
+    using (var bitmap = new Bitmap(16, 16))
+    using (var stream = new MemoryStream())
     {
-      var output = process.StandardOutput.ReadToEnd();
-      process.WaitForExit();
-      return output;
+      Icon.FromHandle(bitmap.GetHicon()).Save(stream);
+      return stream.ToArray();
     }
   }
 
@@ -115,10 +118,7 @@ public class MsiToolTests
   public void IncludedFilesAnIconFileAndAnMsiNameFromAPattern()
   {
     var settings = NewSettings("<IncludeFiles>true</IncludeFiles><MsiFileNamePattern>setup\\.exe$</MsiFileNamePattern><MsiFileNameReplace>wrapped-setup.msi</MsiFileNameReplace>");
-    var icon = settings.MakeAbsolute("product.ico");
-    using (var bitmap = new Bitmap(16, 16))
-    using (var stream = File.Create(icon))
-      Icon.FromHandle(bitmap.GetHicon()).Save(stream);
+    File.WriteAllBytes(settings.MakeAbsolute("product.ico"), IconBytes());
     settings.IconFileName = "product.ico";
     string message;
     Assert.True(MsiTool.Build(settings, SettingsTests.NewFolder(), out message, false), message);
@@ -135,12 +135,7 @@ public class MsiToolTests
   public void AnInlineBase64IconIsPackaged()
   {
     var settings = NewSettings();
-    using (var bitmap = new Bitmap(16, 16))
-    using (var stream = new MemoryStream())
-    {
-      Icon.FromHandle(bitmap.GetHicon()).Save(stream);
-      settings.IconFileName = "base64:" + Convert.ToBase64String(stream.ToArray());
-    }
+    settings.IconFileName = "base64:" + Convert.ToBase64String(IconBytes());
     Assert.Contains("ProductIcon", Table(Build(settings), "Icon"));
   }
 

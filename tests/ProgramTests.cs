@@ -8,9 +8,11 @@ public class ProgramTests
 {
   static readonly string Bin = Path.GetDirectoryName(typeof(ProgramTests).Assembly.Location);
 
-  internal static (int ExitCode, string Output) Run(string program, string arguments)
+  internal static (int ExitCode, string Output) Run(string program, string arguments) => Start("mono", $"\"{Path.Combine(Bin, program)}\" {arguments}");
+
+  internal static (int ExitCode, string Output) Start(string program, string arguments)
   {
-    var start = new ProcessStartInfo("mono", $"\"{Path.Combine(Bin, program)}\" {arguments}") { UseShellExecute = false, RedirectStandardOutput = true };
+    var start = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
     using (var process = Process.Start(start))
     {
       var output = process.StandardOutput.ReadToEnd();

@@ -132,9 +132,7 @@ public class WizardTests
     {
       try
       {
-        for (var listening = false; !listening; System.Threading.Thread.Sleep(100))
-          using (var client = new System.Net.Sockets.TcpClient())
-            try { client.Connect("127.0.0.1", 443); listening = true; } catch (System.Net.Sockets.SocketException) { }
+        for (var end = DateTime.Now.AddSeconds(10); !Listening(443) && DateTime.Now < end;) System.Threading.Thread.Sleep(100);
         using (var form = Open())
         {
           var label = Get<LinkLabel>(form, "labelUpgradeWebsite");
@@ -143,8 +141,18 @@ public class WizardTests
           Assert.Equal(string.Format(message, served), label.Text);
         }
       }
-      finally { server.Kill(); }
+      finally
+      {
+        server.Kill();
+        server.WaitForExit();
+      }
     }
+  }
+
+  static bool Listening(int port)
+  {
+    using (var client = new System.Net.Sockets.TcpClient())
+      try { client.Connect("127.0.0.1", port); return true; } catch (System.Net.Sockets.SocketException) { return false; }
   }
 
   [Fact]
@@ -252,18 +260,16 @@ public class WizardTests
   public void AnInlineIconIsPreviewedAndSavedAs()
   {
     using (var form = Open())
-    using (var bitmap = new System.Drawing.Bitmap(16, 16))
-    using (var stream = new MemoryStream())
     {
-      System.Drawing.Icon.FromHandle(bitmap.GetHicon()).Save(stream);
-      Get<TextBox>(form, "textBox_IconFileName").Text = "base64:" + Convert.ToBase64String(stream.ToArray());
+      var icon = MsiToolTests.IconBytes();
+      Get<TextBox>(form, "textBox_IconFileName").Text = "base64:" + Convert.ToBase64String(icon);
       Call(form, "textBox_IconFileName_Validated", form, EventArgs.Empty);
       Assert.NotNull(Get<PictureBox>(form, "iconPictureBox").Image);
       var save = Get<Button>(form, "buttonModifyIcon");
       Assert.True(save.Enabled);
       var file = Path.Combine(SettingsTests.NewFolder(), "saved.ico");
       Answering(form, FileDialogAnswer(Get<SaveFileDialog>(form, "saveFileDialog"), file), () => Click(save));
-      Assert.Equal(stream.Length, new FileInfo(file).Length);
+      Assert.Equal(icon.Length, new FileInfo(file).Length);
       Get<TextBox>(form, "textBox_IconFileName").Text = "missing.ico";
       Call(form, "textBox_IconFileName_Validated", form, EventArgs.Empty);
       Assert.Null(Get<PictureBox>(form, "iconPictureBox").Image);

@@ -92,7 +92,7 @@ public class MsiToolTests
     Assert.Contains("BZ.INSTALLMODE\tEARLY", properties);
     Assert.Contains("RegisterProduct", Table(msi, "InstallExecuteSequence"));
     Assert.Contains("bz.InstallFinish1\t1025", Table(msi, "CustomAction"));
-    Assert.Contains("Source: 12 (c)", Summary(msi));
+    Assert.Contains("Source: 10 (a)", Summary(msi));
   }
 
   [Fact]

@@ -76,9 +76,9 @@ public class WizardTests
 
   static Func<Form, bool> Either(params Func<Form, bool>[] answers) => form => answers.Any(answer => answer(form));
 
-  static SettingsForm Open(Settings settings = null)
+  static SettingsForm Open(Settings settings = null, string workFolder = null)
   {
-    var form = new SettingsForm(SettingsTests.NewFolder(), false, settings);
+    var form = new SettingsForm(workFolder ?? SettingsTests.NewFolder(), false, settings);
     form.Show();
     Application.DoEvents();
     return form;
@@ -298,6 +298,20 @@ public class WizardTests
       var settings = (Settings)Call(form, "GetSettingsFromForm");
       Assert.Equal("/quiet", settings.UILevelNoneInstallArguments);
       Assert.Equal("", settings.UILevelNoneUninstallArguments);
+      // Help leaves the dialog open with its edits; OK, clicked on a later tick, then keeps them.
+      var helped = false;
+      Func<Form, bool> helpThenOk = dialog =>
+      {
+        if (!(dialog is InstallOptionsForm)) return false;
+        if (helped) return edit("/help", "cmdConfigOk")(dialog);
+        helped = true;
+        Get<TextBox>(dialog, "txtBoxFirst").Text = "/help";
+        // No browser opens a web page under Mono here: the help link throws.
+        try { Get<Button>(dialog, "cmdConfigHelp").PerformClick(); } catch (System.ComponentModel.Win32Exception) { }
+        return false;
+      };
+      Answering(form, helpThenOk, () => Click(Get<Button>(form, "buttonUninstallOptions")));
+      Assert.True(Get<CheckBox>(form, "checkBoxUninstallOptionsSet").Checked);
     }
   }
 
@@ -327,6 +341,34 @@ public class WizardTests
       Call(form, "UpdateUI", Enum.Parse(form.GetType().GetNestedType("NavigationDirection", BindingFlags.NonPublic), "Next"));
       Assert.Contains("Product name: Summary Product", Get<TextBox>(form, "textBox_Summary").Text);
       Assert.Equal("&Build", Get<Button>(form, "buttonNext").Text);
+    }
+  }
+
+  [Fact]
+  public void BuildHandsTheEngineEachPathAsOneArgument()
+  {
+    var work = Path.Combine(SettingsTests.NewFolder(), "work folder");
+    var log = Path.Combine(SettingsTests.NewFolder(), "arguments.log");
+    var engine = Path.Combine(SettingsTests.Bin, "MsiWrapper.exe");
+    File.Move(engine, engine + ".engine");
+    try
+    {
+      // In the engine's place, a script that writes its arguments a line each and succeeds.
+      File.WriteAllText(engine, $"#!/bin/sh\nprintf '%s\\n' \"$@\" > \"{log}\"\n");
+      System.Diagnostics.Process.Start("chmod", $"+x \"{engine}\"").WaitForExit();
+      using (var form = Open(null, work))
+      {
+        Get<TabControl>(form, "tabControl").SelectedTab = Get<TabPage>(form, "TabPageSummary");
+        Answering(form, MessageBoxAnswer(DialogResult.No), () => Click(Get<Button>(form, "buttonNext")));
+        Assert.Equal("You've successfully built an MSI package.", Get<TextBox>(form, "richTextBox_Results").Text);
+      }
+      var paths = new[] { Path.Combine(work, "MsiWrapper.xml"), "-outlog", Path.Combine(work, "msiwrap-engine-out.log"), work };
+      Assert.Equal(paths.Select(path => path.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)), File.ReadAllLines(log));
+    }
+    finally
+    {
+      File.Delete(engine);
+      File.Move(engine + ".engine", engine);
     }
   }
 

@@ -224,7 +224,7 @@ public sealed class InstallOptionsForm : System.Windows.Forms.Form
         // cmdConfigHelp
         // 
         this.cmdConfigHelp.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-        this.cmdConfigHelp.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+        this.cmdConfigHelp.DialogResult = System.Windows.Forms.DialogResult.None;
         this.cmdConfigHelp.Location = new System.Drawing.Point(212, 508);
         this.cmdConfigHelp.Name = "cmdConfigHelp";
         this.cmdConfigHelp.Size = new System.Drawing.Size(75, 23);

@@ -38,6 +38,7 @@ public sealed class MsiCommandDialog : Form
     private Button btnHelp;
     private CheckBox chkInstall;
     private CheckBox chkUninstall;
+    private const int ERROR_CANCELLED = 1223;
 
     /// <summary>
     /// The settings object is held by reference and read on every rebuild and run.
@@ -211,7 +212,14 @@ public sealed class MsiCommandDialog : Form
             {
                 startInfo.Verb = Resources.ElevatedVerb;
             }
-            Process.Start(startInfo);
+            try
+            {
+                Process.Start(startInfo);
+            }
+            catch (Win32Exception ex) when (ex.NativeErrorCode == ERROR_CANCELLED)
+            {
+                // The user declined the elevation prompt, so nothing runs.
+            }
         }
     }
 
@@ -228,7 +236,14 @@ public sealed class MsiCommandDialog : Form
             {
                 startInfo.Verb = Resources.ElevatedVerb;
             }
-            Process.Start(startInfo);
+            try
+            {
+                Process.Start(startInfo);
+            }
+            catch (Win32Exception ex) when (ex.NativeErrorCode == ERROR_CANCELLED)
+            {
+                // The user declined the elevation prompt, so nothing runs.
+            }
         }
     }
 

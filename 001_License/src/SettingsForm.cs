@@ -384,6 +384,7 @@ public sealed partial class SettingsForm : Form
             catch { }
         }
 
+        Image previousImage = iconPictureBox.Image;
         if (icon == null)
         {
             iconPictureBox.Image = null;
@@ -391,7 +392,9 @@ public sealed partial class SettingsForm : Form
         else
         {
             iconPictureBox.Image = Bitmap.FromHicon(icon.Handle);
+            icon.Dispose();
         }
+        if (previousImage != null) previousImage.Dispose();
     }
 
     /// <summary>
@@ -646,7 +649,7 @@ public sealed partial class SettingsForm : Form
         }
         else
         {
-            // On failure, the out value holds the engine's error text, not a file name.
+            // On failure, the out value holds the error text, not a file name.
             message = MsiUtility.ErrorMessage(msiFilename);
             return false;
         }
@@ -681,11 +684,11 @@ public sealed partial class SettingsForm : Form
         msiWrapperEngine = GetMsiWrapperEnginePath();
 
         // Backslashes become forward slashes in all three paths, for example
-        // C:\work\MsiWrapper.xml becomes C:/work/MsiWrapper.xml. Only the log and folder paths are
-        // quoted, so the settings file path must not contain spaces.
-        string execStr = string.Format("{0} -outlog \"{1}\" \"{2}\"", settingsFile.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), outLog.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), tempPath.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+        // C:\work\MsiWrapper.xml becomes C:/work/MsiWrapper.xml. Each path is quoted, so paths
+        // with spaces stay one argument.
+        string execStr = string.Format("\"{0}\" -outlog \"{1}\" \"{2}\"", settingsFile.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), outLog.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), tempPath.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
 
-        if (!File.Exists(msiWrapperEngine)) throw new Exception(string.Format("Could not find the required build engine in {0}.", path));
+        if (!File.Exists(msiWrapperEngine)) { msiFilename = string.Format("Could not find the required build engine in {0}.", path); return false; }
 
         ProcessStartInfo psi = new ProcessStartInfo()
         {
@@ -710,11 +713,13 @@ public sealed partial class SettingsForm : Form
         if (process.ExitCode != 0)
         {
             msiFilename = string.Format("The build engine failed with exit code {0}:\r\n{1}", process.ExitCode, stdOut);
+            process.Dispose();
             return false;
         }
         else
         {
             msiFilename = null;
+            process.Dispose();
             return true;
         }
     }

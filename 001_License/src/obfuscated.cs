@@ -74,8 +74,8 @@ internal sealed partial class InputValidator
 	}
 
 	/// <summary>
-	/// Each of the four parts must fit in 0..65535. If a group matches digits too large for int,
-	/// int.Parse throws instead of returning false.
+	/// Each of the four parts must fit in 0..65535. A group with digits too large for int fails
+	/// the check.
 	/// </summary>
 	public static bool ValidateVersionNumber(string value, out string error)
 	{
@@ -84,13 +84,19 @@ internal sealed partial class InputValidator
 		if (regex.IsMatch(value))
 		{
 			Match match = regex.Match(value);
-			int major = int.Parse(match.Groups[StringDecoder.nz(1955948236)].Value);
-			int minor = int.Parse(match.Groups[StringDecoder.nz(1955948224)].Value);
-			int build = int.Parse(match.Groups[StringDecoder.nz(1955948084)].Value);
-			int revision = int.Parse(match.Groups[StringDecoder.nz(1955948072)].Value);
-			if (major >= 0 && major <= 65535 && minor >= 0 && minor <= 65535 && build >= 0 && build <= 65535 && revision >= 0 && revision <= 65535)
+			try
 			{
-				return true;
+				int major = int.Parse(match.Groups[StringDecoder.nz(1955948236)].Value);
+				int minor = int.Parse(match.Groups[StringDecoder.nz(1955948224)].Value);
+				int build = int.Parse(match.Groups[StringDecoder.nz(1955948084)].Value);
+				int revision = int.Parse(match.Groups[StringDecoder.nz(1955948072)].Value);
+				if (major >= 0 && major <= 65535 && minor >= 0 && minor <= 65535 && build >= 0 && build <= 65535 && revision >= 0 && revision <= 65535)
+				{
+					return true;
+				}
+			}
+			catch (OverflowException)
+			{
 			}
 		}
 		error = StringDecoder.nz(1955948058);
@@ -621,6 +627,7 @@ public sealed class ProductPickerForm : Form
 			this.AddProducts(registryKey, StringDecoder.nz(1955946288));
 			registryKey.Close();
 		}
+		registryKey2.Close();
 		registryKey = Registry.CurrentUser.OpenSubKey(StringDecoder.nz(1955946474));
 		if (registryKey != null)
 		{
@@ -656,6 +663,7 @@ public sealed class ProductPickerForm : Form
 					listViewItem.SubItems.Add((installerFlag == StringDecoder.nz(1955946330)) ? StringDecoder.nz(1955946315) : StringDecoder.nz(1955946322));
 				}
 			}
+			registryKey.Close();
 		}
 	}
 

@@ -31,7 +31,7 @@ namespace SolroNor.CommandLine
                 }
                 if (!caseSensitive)
                 {
-                    key = key.ToLower(CultureInfo.CurrentCulture);
+                    key = key.ToLower(CultureInfo.InvariantCulture);
                 }
                 // This check runs after lowercasing, so "Name" and "name" collide when case is
                 // ignored.

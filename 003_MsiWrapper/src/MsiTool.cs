@@ -121,8 +121,9 @@ namespace MsiWrapper
           // different revision numbers.
           file.Properties.System.Document.RevisionNumber.Value = Guid.NewGuid().ToString("B").ToUpper();
           file.Properties.System.Comment.Value = !string.IsNullOrWhiteSpace(settings.FilePropertyComment) ? settings.FilePropertyComment : settings.Comments;
-          // Word count is 2, or 12 when install privileges are limited.
-          file.Properties.System.Document.WordCount.Value = 2 + (settings.InstallPrivileges == Settings.InstallPrivilegesEnum.Normal ? 10 : 0);
+          // Word count is 2 (compressed), or 10 when install privileges are limited (elevation not
+          // required).
+          file.Properties.System.Document.WordCount.Value = 2 + (settings.InstallPrivileges == Settings.InstallPrivilegesEnum.Normal ? 8 : 0);
         }
 
         Console.WriteLine(@"Copy to destination...");

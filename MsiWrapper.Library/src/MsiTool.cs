@@ -271,14 +271,14 @@ namespace MsiWrapper
         ExecuteMsiSql(database, $"DELETE FROM `Icon` WHERE `Name`='ProductIcon'");
 
         debugHint = "Insert new";
-        // The value is either "base64:" followed by encoded icon data (the 7-character prefix is
+        // The value is either Settings.IconDataPrefix followed by encoded icon data (the prefix is
         // cut) or a file path, and is staged in a temp file because the stream is read from a
         // path.
         if (!string.IsNullOrWhiteSpace(iconFileName))
         {
-          if (iconFileName.StartsWith("base64:", StringComparison.InvariantCultureIgnoreCase))
+          if (iconFileName.StartsWith(Settings.IconDataPrefix, StringComparison.InvariantCultureIgnoreCase))
           {
-            var icon = PropertyDetection.Base64ToIcon(iconFileName.Substring(7));
+            var icon = PropertyDetection.Base64ToIcon(iconFileName.Substring(Settings.IconDataPrefix.Length));
             using (var stream = new FileStream(tempIconFile, FileMode.Create))
               icon.Save(stream);
           }
@@ -425,10 +425,10 @@ namespace MsiWrapper
 
     static void UpdateMsiWrappedSetup(FileInfo cabFile, Installer installer, Database database)
     {
-      var v = database.OpenView("INSERT INTO `Binary` (`Name`, `Data`) VALUES ('bz.WrappedSetupProgram', ?)");
-      var r = installer.CreateRecord(1);
-      r.SetStream(1, cabFile.FullName);
-      v.Execute(r);
+      var view = database.OpenView("INSERT INTO `Binary` (`Name`, `Data`) VALUES ('bz.WrappedSetupProgram', ?)");
+      var record = installer.CreateRecord(1);
+      record.SetStream(1, cabFile.FullName);
+      view.Execute(record);
     }
 
     /// <summary>

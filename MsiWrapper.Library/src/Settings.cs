@@ -78,7 +78,7 @@ namespace MsiWrapper
       public override string ToString() => Mode;
     }
 
-    const string IconDataPrefix = "base64:";
+    internal const string IconDataPrefix = "base64:";
     static readonly string[] UninstallKeys = { @"Software\Microsoft\Windows\CurrentVersion\Uninstall", @"Software\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall" };
 
     string _SettingsFolder;

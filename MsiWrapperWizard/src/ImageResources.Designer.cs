@@ -45,7 +45,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapOne() {
+    internal static System.Drawing.Bitmap GetBarLeft() {
         object obj = GetResourceManager().GetObject("bar_left", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -53,7 +53,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapTwo() {
+    internal static System.Drawing.Bitmap GetBarRight() {
         object obj = GetResourceManager().GetObject("bar_right", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -61,7 +61,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapThree() {
+    internal static System.Drawing.Bitmap GetCb0056() {
         object obj = GetResourceManager().GetObject("cb0056", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -69,7 +69,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapFour() {
+    internal static System.Drawing.Bitmap GetCb0214() {
         object obj = GetResourceManager().GetObject("cb0214", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -77,7 +77,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapFive() {
+    internal static System.Drawing.Bitmap GetCb0410() {
         object obj = GetResourceManager().GetObject("cb0410", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -85,7 +85,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapSix() {
+    internal static System.Drawing.Bitmap GetEmpty36x36() {
         object obj = GetResourceManager().GetObject("empty_36x36", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -93,7 +93,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapSeven() {
+    internal static System.Drawing.Bitmap GetIcoChain() {
         object obj = GetResourceManager().GetObject("ico_chain", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -101,7 +101,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapEight() {
+    internal static System.Drawing.Bitmap GetIcoDownload() {
         object obj = GetResourceManager().GetObject("ico_download", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -109,7 +109,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapNine() {
+    internal static System.Drawing.Bitmap GetImgAdvanced128() {
         object obj = GetResourceManager().GetObject("img_advanced_128", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -117,7 +117,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapTen() {
+    internal static System.Drawing.Bitmap GetImgAdd16() {
         object obj = GetResourceManager().GetObject("img_add_16", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -125,7 +125,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapEleven() {
+    internal static System.Drawing.Bitmap GetImgAdd24() {
         object obj = GetResourceManager().GetObject("img_add_24", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -133,7 +133,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapTwelve() {
+    internal static System.Drawing.Bitmap GetImgBasic128() {
         object obj = GetResourceManager().GetObject("img_basic_128", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -141,7 +141,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapThirteen() {
+    internal static System.Drawing.Bitmap GetImgBullet14() {
         object obj = GetResourceManager().GetObject("img_bullet_14", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -149,7 +149,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapFourteen() {
+    internal static System.Drawing.Bitmap GetImgClose16() {
         object obj = GetResourceManager().GetObject("img_close_16", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }
@@ -157,7 +157,7 @@ internal sealed class ImageResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapFifteen() {
+    internal static System.Drawing.Bitmap GetImgClose24() {
         object obj = GetResourceManager().GetObject("img_close_24", resourceCulture);
         return ((System.Drawing.Bitmap)(obj));
     }

@@ -58,13 +58,13 @@ internal sealed partial class InputValidator
         {
             Match match = regex.Match(value);
             // The parses run only after the pattern matched.
-            int num = int.Parse(match.Groups[Strings.Get(-917739343)].Value);
-            int num2 = int.Parse(match.Groups[Strings.Get(-917739443)].Value);
-            int num3 = int.Parse(match.Groups[Strings.Get(-917739431)].Value);
-            int num4 = int.Parse(match.Groups[Strings.Get(-917739435)].Value);
+            int major = int.Parse(match.Groups[Strings.Get(-917739343)].Value);
+            int minor = int.Parse(match.Groups[Strings.Get(-917739443)].Value);
+            int build = int.Parse(match.Groups[Strings.Get(-917739431)].Value);
+            int revision = int.Parse(match.Groups[Strings.Get(-917739435)].Value);
             // Each of the four parts must lie between 0 and 65535, so a value that matches the
             // pattern but has a part of 70000 still fails.
-            if (num >= 0 && num <= 65535 && num2 >= 0 && num2 <= 65535 && num3 >= 0 && num3 <= 65535 && num4 >= 0 && num4 <= 65535)
+            if (major >= 0 && major <= 65535 && minor >= 0 && minor <= 65535 && build >= 0 && build <= 65535 && revision >= 0 && revision <= 65535)
             {
                 return true;
             }

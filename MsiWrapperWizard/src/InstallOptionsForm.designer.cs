@@ -32,7 +32,7 @@ public sealed class InstallOptionsForm : System.Windows.Forms.Form
 
     private void InstallOptionsForm_Load(object sender, System.EventArgs e)
     {
-        this.Text = string.Format("{0}", GetMode().ToString());
+        this.Text = GetMode().ToString();
         SetConfirmed(false);
         originalFirstText = GetFirstText();
         originalSecondText = GetSecondText();

@@ -395,7 +395,7 @@ public sealed class MsiCommandDialog : Form
         // 
         // boxInstallUI
         // 
-        this.boxInstallUI.Image = ImageResources.GetBitmapFour();
+        this.boxInstallUI.Image = ImageResources.GetCb0214();
         this.boxInstallUI.Location = new Point(6, 19);
         this.boxInstallUI.Name = "boxInstallUI";
         this.boxInstallUI.Size = new Size(32, 32);

@@ -220,10 +220,10 @@ internal static class AssemblyResolver
 			{
 				using (DeflateStream deflateStream = new DeflateStream(stream, CompressionMode.Decompress))
 				{
-					Stream stream2 = new MemoryStream();
-					AssemblyResolver.CopyTo(deflateStream, stream2);
-					stream2.Position = 0L;
-					result = stream2;
+					Stream inflated = new MemoryStream();
+					AssemblyResolver.CopyTo(deflateStream, inflated);
+					inflated.Position = 0L;
+					result = inflated;
 				}
 			}
 		}
@@ -236,11 +236,11 @@ internal static class AssemblyResolver
 
 	private static Stream GetResourceStream(Dictionary<string, string> resourceNames, string name)
 	{
-		string text;
+		string resourceName;
 		Stream result;
-		if (resourceNames.TryGetValue(name, out text))
+		if (resourceNames.TryGetValue(name, out resourceName))
 		{
-			result = AssemblyResolver.LoadResourceStream(text);
+			result = AssemblyResolver.LoadResourceStream(resourceName);
 		}
 		else
 		{
@@ -251,9 +251,9 @@ internal static class AssemblyResolver
 
 	private static byte[] ReadAllBytes(Stream stream)
 	{
-		byte[] array = new byte[stream.Length];
-		stream.Read(array, 0, array.Length);
-		return array;
+		byte[] bytes = new byte[stream.Length];
+		stream.Read(bytes, 0, bytes.Length);
+		return bytes;
 	}
 
 	/// <summary>
@@ -263,30 +263,30 @@ internal static class AssemblyResolver
 	/// </summary>
 	private static Assembly LoadEmbeddedAssembly(Dictionary<string, string> assemblyResources, Dictionary<string, string> symbolResources, AssemblyName requestedName)
 	{
-		string text = requestedName.Name.ToLowerInvariant();
+		string key = requestedName.Name.ToLowerInvariant();
 		if (requestedName.CultureInfo != null && !string.IsNullOrEmpty(requestedName.CultureInfo.Name))
 		{
-			text = requestedName.CultureInfo.Name + StringDecoder.nz(1955943558) + text;
+			key = requestedName.CultureInfo.Name + StringDecoder.nz(1955943558) + key;
 		}
-		byte[] array;
-		using (Stream stream = AssemblyResolver.GetResourceStream(assemblyResources, text))
+		byte[] image;
+		using (Stream stream = AssemblyResolver.GetResourceStream(assemblyResources, key))
 		{
 			if (stream == null)
 			{
 				return null;
 			}
-			array = AssemblyResolver.ReadAllBytes(stream);
+			image = AssemblyResolver.ReadAllBytes(stream);
 		}
-		using (Stream stream2 = AssemblyResolver.GetResourceStream(symbolResources, text))
+		using (Stream symbolStream = AssemblyResolver.GetResourceStream(symbolResources, key))
 		{
-			byte[] array2;
-			if (stream2 != null)
+			byte[] symbols;
+			if (symbolStream != null)
 			{
-				array2 = AssemblyResolver.ReadAllBytes(stream2);
-				return Assembly.Load(array, array2);
+				symbols = AssemblyResolver.ReadAllBytes(symbolStream);
+				return Assembly.Load(image, symbols);
 			}
 		}
-		return Assembly.Load(array);
+		return Assembly.Load(image);
 	}
 
 	/// <summary>
@@ -297,8 +297,7 @@ internal static class AssemblyResolver
 	/// </summary>
 	public static Assembly OnAssemblyResolve(object sender, ResolveEventArgs args)
 	{
-		object obj = AssemblyResolver.nullCacheLock;
-		lock (obj)
+		lock (AssemblyResolver.nullCacheLock)
 		{
 			if (AssemblyResolver.nullCache.ContainsKey(args.Name))
 			{
@@ -319,8 +318,7 @@ internal static class AssemblyResolver
 			{
 				// Negative cache entries are never removed, so a name that failed once stays
 				// unresolved here for the life of the process.
-				obj = AssemblyResolver.nullCacheLock;
-				lock (obj)
+				lock (AssemblyResolver.nullCacheLock)
 				{
 					AssemblyResolver.nullCache[args.Name] = true;
 				}
@@ -416,14 +414,14 @@ internal sealed class InstallerDetector
 	/// same file after the first call are not seen. The type name is passed as text, so renaming an
 	/// enum member changes what the site receives.
 	/// </summary>
-	public void OpenInstallerSite(string fileName, bool alternateTarget)
+	public void OpenInstallerSite(string fileName, bool uninstall)
 	{
 		if (this.detectedType == InstallerDetector.InstallerType.Undetected || fileName != this.detectedFile)
 		{
 			this.detectedType = this.DetectInstallerType(fileName);
 			this.detectedFile = fileName;
 		}
-		Utility.OpenWebSite((Utility.LinkTarget)(alternateTarget ? 1 : 0), new object[]
+		Utility.OpenWebSite(uninstall ? Utility.LinkTarget.UninstallTips : Utility.LinkTarget.InstallTips, new object[]
 		{
 			this.detectedType.ToString()
 		});
@@ -535,36 +533,36 @@ internal static class Program
 	/// </summary>
 	private static int Run(bool isRegistered, SolroNor.CommandLine.CommandLineDictionary arguments)
 	{
-		string text = null;
+		string workFolder = null;
 		int result;
 		try
 		{
-			text = Path.Combine(Path.GetTempPath(), StringDecoder.nz(1955947818) + Guid.NewGuid().ToString(StringDecoder.nz(1955947800)));
-			if (!Directory.Exists(text))
+			workFolder = Path.Combine(Path.GetTempPath(), StringDecoder.nz(1955947818) + Guid.NewGuid().ToString(StringDecoder.nz(1955947800)));
+			if (!Directory.Exists(workFolder))
 			{
-				Directory.CreateDirectory(text);
+				Directory.CreateDirectory(workFolder);
 			}
 			Settings settings = null;
-			string text2 = null;
+			string settingsFileName = null;
 			// Settings are loaded only when the switch is present and not blank; otherwise the
 			// form gets null and starts without saved settings.
 			if (arguments.ContainsKey(StringDecoder.nz(1955947792)) && !string.IsNullOrWhiteSpace(arguments[StringDecoder.nz(1955947792)]))
 			{
-				text2 = arguments[StringDecoder.nz(1955947792)];
-				settings = new Settings(text);
-				settings.Load(text2, false, null);
+				settingsFileName = arguments[StringDecoder.nz(1955947792)];
+				settings = new Settings(workFolder);
+				settings.Load(settingsFileName, false, null);
 			}
 			// These two calls must come before the first window is created.
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
-			Application.Run(new SettingsForm(text, isRegistered, settings));
+			Application.Run(new SettingsForm(workFolder, isRegistered, settings));
 			result = 0;
 		}
 		finally
 		{
-			if (!string.IsNullOrEmpty(text) && Directory.Exists(text))
+			if (!string.IsNullOrEmpty(workFolder) && Directory.Exists(workFolder))
 			{
-				Directory.Delete(text, true);
+				Directory.Delete(workFolder, true);
 			}
 		}
 		return result;
@@ -604,30 +602,30 @@ public sealed class ProductPickerForm : Form
 	/// </summary>
 	private void ProductPickerForm_Load(object sender, EventArgs e)
 	{
-		bool flag = false;
+		bool use64BitView = false;
 		RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(StringDecoder.nz(1955946431));
 		if (registryKey != null)
 		{
 			this.AddProducts(registryKey, StringDecoder.nz(1955946489));
-			flag = true;
+			use64BitView = true;
 			registryKey.Close();
 		}
-		RegistryKey registryKey2;
-		if (flag)
+		RegistryKey machineKey;
+		if (use64BitView)
 		{
-			registryKey2 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+			machineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
 		}
 		else
 		{
-			registryKey2 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
+			machineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
 		}
-		registryKey = registryKey2.OpenSubKey(StringDecoder.nz(1955946474));
+		registryKey = machineKey.OpenSubKey(StringDecoder.nz(1955946474));
 		if (registryKey != null)
 		{
 			this.AddProducts(registryKey, StringDecoder.nz(1955946288));
 			registryKey.Close();
 		}
-		registryKey2.Close();
+		machineKey.Close();
 		registryKey = Registry.CurrentUser.OpenSubKey(StringDecoder.nz(1955946474));
 		if (registryKey != null)
 		{
@@ -689,16 +687,16 @@ public sealed class ProductPickerForm : Form
 			MessageBox.Show(StringDecoder.nz(1955946305), StringDecoder.nz(1955946127), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			return;
 		}
-		string text = string.Empty;
+		string selectedNames = string.Empty;
 		foreach (ListViewItem listViewItem in this.listViewProducts.SelectedItems)
 		{
-			if (text != string.Empty)
+			if (selectedNames != string.Empty)
 			{
-				text += StringDecoder.nz(1955946227);
+				selectedNames += StringDecoder.nz(1955946227);
 			}
-			text += listViewItem.SubItems[1].Text;
+			selectedNames += listViewItem.SubItems[1].Text;
 		}
-		this.SelectedProductNames = text;
+		this.SelectedProductNames = selectedNames;
 		base.Close();
 	}
 

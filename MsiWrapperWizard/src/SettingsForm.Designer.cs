@@ -2,14 +2,14 @@ using MsiWrapper;
 
 public sealed partial class SettingsForm : System.Windows.Forms.Form
 {
-    protected override void Dispose(bool flag)
+    protected override void Dispose(bool disposing)
     {
-        if (flag && components != null)
+        if (disposing && components != null)
         {
             components.Dispose();
         }
 
-        base.Dispose(flag);
+        base.Dispose(disposing);
     }
 
     private void InitializeComponent()
@@ -195,7 +195,7 @@ public sealed partial class SettingsForm : System.Windows.Forms.Form
         Label2.TabIndex = 1;
         Label2.Text = "Wraps your Windows App or mixed content into an MSI setup package.";
         PictureBox1.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-        PictureBox1.Image = ImageResources.GetBitmapThree();
+        PictureBox1.Image = ImageResources.GetCb0056();
         PictureBox1.Location = new System.Drawing.Point(517, 8);
         PictureBox1.Name = "PictureBox1";
         PictureBox1.Size = new System.Drawing.Size(68, 49);
@@ -277,7 +277,7 @@ public sealed partial class SettingsForm : System.Windows.Forms.Form
         buttonRegister.Click += new System.EventHandler(buttonRegister_Click);
         labelUpgradeWebsite.BackColor = System.Drawing.SystemColors.InactiveCaption;
         labelUpgradeWebsite.Dock = System.Windows.Forms.DockStyle.Bottom;
-        labelUpgradeWebsite.Image = ImageResources.GetBitmapNine();
+        labelUpgradeWebsite.Image = ImageResources.GetImgAdvanced128();
         labelUpgradeWebsite.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
         labelUpgradeWebsite.LinkColor = System.Drawing.SystemColors.HotTrack;
         labelUpgradeWebsite.Location = new System.Drawing.Point(0, 482);
@@ -323,7 +323,7 @@ public sealed partial class SettingsForm : System.Windows.Forms.Form
         picIconBasicInformation.BackColor = System.Drawing.Color.SteelBlue;
         picIconBasicInformation.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
         picIconBasicInformation.Dock = System.Windows.Forms.DockStyle.Left;
-        picIconBasicInformation.Image = ImageResources.GetBitmapFive();
+        picIconBasicInformation.Image = ImageResources.GetCb0410();
         picIconBasicInformation.Location = new System.Drawing.Point(3, 3);
         picIconBasicInformation.Name = "picIconBasicInformation";
         picIconBasicInformation.Size = new System.Drawing.Size(159, 319);
@@ -423,14 +423,14 @@ public sealed partial class SettingsForm : System.Windows.Forms.Form
         textBox_Executable.TabIndex = 1;
         textBox_Executable.Validating += new System.ComponentModel.CancelEventHandler(EnterExecutable_Validating);
         textBox_Executable.Validated += new System.EventHandler(EnterExecutable_Validated);
-        picIconEntryBuildPackage.Image = ImageResources.GetBitmapEight();
+        picIconEntryBuildPackage.Image = ImageResources.GetIcoDownload();
         picIconEntryBuildPackage.Location = new System.Drawing.Point(3, 176);
         picIconEntryBuildPackage.Name = "picIconEntryBuildPackage";
         picIconEntryBuildPackage.Size = new System.Drawing.Size(32, 32);
         picIconEntryBuildPackage.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
         picIconEntryBuildPackage.TabIndex = 5;
         picIconEntryBuildPackage.TabStop = false;
-        picIconExecutableFilename.Image = ImageResources.GetBitmapTwelve();
+        picIconExecutableFilename.Image = ImageResources.GetImgBasic128();
         picIconExecutableFilename.Location = new System.Drawing.Point(3, 3);
         picIconExecutableFilename.Name = "picIconExecutableFilename";
         picIconExecutableFilename.Size = new System.Drawing.Size(32, 32);
@@ -454,14 +454,14 @@ public sealed partial class SettingsForm : System.Windows.Forms.Form
         TabPageSecurity.Size = new System.Drawing.Size(463, 294);
         TabPageSecurity.TabIndex = 9;
         TabPageSecurity.Text = "Security";
-        pictureBoxPerUser.Image = ImageResources.GetBitmapEight();
+        pictureBoxPerUser.Image = ImageResources.GetIcoDownload();
         pictureBoxPerUser.Location = new System.Drawing.Point(3, 119);
         pictureBoxPerUser.Name = "pictureBoxPerUser";
         pictureBoxPerUser.Size = new System.Drawing.Size(32, 32);
         pictureBoxPerUser.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
         pictureBoxPerUser.TabIndex = 18;
         pictureBoxPerUser.TabStop = false;
-        pictureBoxImpersonate.Image = ImageResources.GetBitmapTwelve();
+        pictureBoxImpersonate.Image = ImageResources.GetImgBasic128();
         pictureBoxImpersonate.Location = new System.Drawing.Point(3, 3);
         pictureBoxImpersonate.Name = "pictureBoxImpersonate";
         pictureBoxImpersonate.Size = new System.Drawing.Size(32, 32);
@@ -597,7 +597,7 @@ public sealed partial class SettingsForm : System.Windows.Forms.Form
         textBoxApplicationIdList.Size = new System.Drawing.Size(431, 20);
         textBoxApplicationIdList.TabIndex = 1;
         textBoxApplicationIdList.Validated += new System.EventHandler(ApplicationId_Validated);
-        picIconUpgradeCode.Image = ImageResources.GetBitmapEleven();
+        picIconUpgradeCode.Image = ImageResources.GetImgAdd24();
         picIconUpgradeCode.Location = new System.Drawing.Point(3, 3);
         picIconUpgradeCode.Name = "picIconUpgradeCode";
         picIconUpgradeCode.Size = new System.Drawing.Size(32, 32);
@@ -770,7 +770,7 @@ public sealed partial class SettingsForm : System.Windows.Forms.Form
         textBox_ProductName.Name = "textBox_ProductName";
         textBox_ProductName.Size = new System.Drawing.Size(393, 20);
         textBox_ProductName.TabIndex = 1;
-        picIconPackageDetails.Image = ImageResources.GetBitmapThirteen();
+        picIconPackageDetails.Image = ImageResources.GetImgBullet14();
         picIconPackageDetails.Location = new System.Drawing.Point(3, 3);
         picIconPackageDetails.Name = "picIconPackageDetails";
         picIconPackageDetails.Size = new System.Drawing.Size(32, 32);
@@ -879,7 +879,7 @@ public sealed partial class SettingsForm : System.Windows.Forms.Form
         labelHelpLink.Size = new System.Drawing.Size(55, 13);
         labelHelpLink.TabIndex = 0;
         labelHelpLink.Text = "Help link:";
-        pictureBoxLinks.Image = ImageResources.GetBitmapThirteen();
+        pictureBoxLinks.Image = ImageResources.GetImgBullet14();
         pictureBoxLinks.Location = new System.Drawing.Point(3, 3);
         pictureBoxLinks.Name = "pictureBoxLinks";
         pictureBoxLinks.Size = new System.Drawing.Size(32, 32);
@@ -990,7 +990,7 @@ public sealed partial class SettingsForm : System.Windows.Forms.Form
         pictureBox12.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
         pictureBox12.TabIndex = 15;
         pictureBox12.TabStop = false;
-        pictureBox11.Image = ImageResources.GetBitmapFour();
+        pictureBox11.Image = ImageResources.GetCb0214();
         pictureBox11.Location = new System.Drawing.Point(3, 3);
         pictureBox11.Name = "pictureBox11";
         pictureBox11.Size = new System.Drawing.Size(32, 32);
@@ -1041,7 +1041,7 @@ public sealed partial class SettingsForm : System.Windows.Forms.Form
         textBox_RunBeforeInstall.Name = "textBox_RunBeforeInstall";
         textBox_RunBeforeInstall.Size = new System.Drawing.Size(495, 20);
         textBox_RunBeforeInstall.TabIndex = 17;
-        pictureBoxRunSteps.Image = ImageResources.GetBitmapFour();
+        pictureBoxRunSteps.Image = ImageResources.GetCb0214();
         pictureBoxRunSteps.Location = new System.Drawing.Point(3, 3);
         pictureBoxRunSteps.Name = "pictureBoxRunSteps";
         pictureBoxRunSteps.Size = new System.Drawing.Size(32, 32);

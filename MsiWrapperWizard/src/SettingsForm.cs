@@ -1,4 +1,3 @@
-using SolroNor.CommandLine;
 using Helpers;
 using MsiWrapper;
 using System;
@@ -37,17 +36,17 @@ public sealed partial class SettingsForm : Form
 
     private const string IconDataPrefix = "base64:";
 
-    private string _settingsFileName;
+    private string _workFolder;
     private Settings _Settings;
     private string _HelpUrl;
     private MsiWrapperLicenseClient _LicenseClient;
     private InstallOptionsForm _arguments_install;
     private InstallOptionsForm _arguments_uninstall;
 
-    public SettingsForm(string SettingsFileName, bool flag_write, Settings settings)
+    public SettingsForm(string workFolder, bool isRegistered, Settings settings)
     {
         InitializeComponent();
-        _settingsFileName = SettingsFileName;
+        _workFolder = workFolder;
         _Settings = settings;
         _LicenseClient = new MsiWrapperLicenseClient();
     }
@@ -123,7 +122,7 @@ public sealed partial class SettingsForm : Form
         Settings s = _Settings;
         if (s == null)
         {
-            s = new Settings(_settingsFileName);
+            s = new Settings(_workFolder);
         }
 
         // Properties are detected before loading, so any field set to a non-manual detection type
@@ -205,7 +204,7 @@ public sealed partial class SettingsForm : Form
     /// </summary>
     private Settings GetSettingsFromForm()
     {
-        Settings settings = new Settings(_settingsFileName);
+        Settings settings = new Settings(_workFolder);
 
         settings.Executable = textBox_Executable.Text.Trim();
         settings.IncludeFiles = checkIncludeFiles.Checked;
@@ -639,9 +638,9 @@ public sealed partial class SettingsForm : Form
         // as it is at build time.
         settings.DetectProperties();
         string msiFilename;
-        // _settingsFileName is passed as the working folder. Generate creates it when it is
-        // missing and writes the settings file and the engine log into it.
-        if (Generate(settings, _settingsFileName, out msiFilename, registered))
+        // Generate creates the work folder when it is missing and writes the settings file and
+        // the engine log into it.
+        if (Generate(settings, _workFolder, out msiFilename, registered))
         {
             message += MsiUtility.GetWarnings(registered, settings);
             message += MsiUtility.SuccessMessage(msiFilename);
@@ -748,7 +747,7 @@ public sealed partial class SettingsForm : Form
     private bool EnsureFileExists(string title, ref string filename, string filter, FolderKind folderKind)
     {
         string filenameDir = null;
-        string exe = null;
+        string folder = null;
         string dir = string.Empty;
         try
         {
@@ -758,12 +757,12 @@ public sealed partial class SettingsForm : Form
         }
         catch { }
 
-        string exeFilename = string.Empty;
+        string fileName = string.Empty;
 
         if (!String.IsNullOrEmpty(dir))
         {
             filenameDir = dir;
-            exeFilename = Path.GetFileName(filename);
+            fileName = Path.GetFileName(filename);
         }
 
         if (String.IsNullOrEmpty(filenameDir))
@@ -792,7 +791,7 @@ public sealed partial class SettingsForm : Form
             openFileDialog.InitialDirectory = filenameDir;
         }
 
-        openFileDialog.FileName = exeFilename;
+        openFileDialog.FileName = fileName;
         openFileDialog.CheckFileExists = true;
         openFileDialog.Filter = filter;
         openFileDialog.Title = title;
@@ -805,21 +804,21 @@ public sealed partial class SettingsForm : Form
 
             if (Directory.Exists(Path.GetDirectoryName(filename)))
             {
-                exe = Path.GetDirectoryName(filename);
+                folder = Path.GetDirectoryName(filename);
 
                 switch (folderKind)
                 {
                     case FolderKind.Settings:
-                        MsiWrapper.Properties.Settings.Default.LastSettingsFolder = exe;
+                        MsiWrapper.Properties.Settings.Default.LastSettingsFolder = folder;
                         break;
                     case FolderKind.Executable:
-                        MsiWrapper.Properties.Settings.Default.LastExecutableFolder = exe;
+                        MsiWrapper.Properties.Settings.Default.LastExecutableFolder = folder;
                         break;
                     case FolderKind.Msi:
-                        MsiWrapper.Properties.Settings.Default.LastMsiFolder = exe;
+                        MsiWrapper.Properties.Settings.Default.LastMsiFolder = folder;
                         break;
                     case FolderKind.Icon:
-                        MsiWrapper.Properties.Settings.Default.LastIconFolder = exe;
+                        MsiWrapper.Properties.Settings.Default.LastIconFolder = folder;
                         break;
                 }
 
@@ -839,7 +838,7 @@ public sealed partial class SettingsForm : Form
     private bool SelectSaveFileName(ref string filename, string filter, FolderKind folderKind)
     {
         string filenameDir = null;
-        string exe = null;
+        string folder = null;
 
         string dir = string.Empty;
 
@@ -849,12 +848,12 @@ public sealed partial class SettingsForm : Form
         }
         catch { }
 
-        string exeFilename = string.Empty;
+        string fileName = string.Empty;
 
         if (!String.IsNullOrEmpty(dir))
         {
             filenameDir = dir;
-            exeFilename = Path.GetFileName(filename);
+            fileName = Path.GetFileName(filename);
         }
 
         if (String.IsNullOrEmpty(filenameDir))
@@ -881,7 +880,7 @@ public sealed partial class SettingsForm : Form
             saveFileDialog.InitialDirectory = filenameDir;
         }
 
-        saveFileDialog.FileName = exeFilename;
+        saveFileDialog.FileName = fileName;
         saveFileDialog.CheckPathExists = true;
         saveFileDialog.Filter = filter;
         if (saveFileDialog.ShowDialog() == DialogResult.OK)
@@ -892,21 +891,21 @@ public sealed partial class SettingsForm : Form
 
             if (Directory.Exists(Path.GetDirectoryName(filename)))
             {
-                exe = Path.GetDirectoryName(filename);
+                folder = Path.GetDirectoryName(filename);
 
                 switch (folderKind)
                 {
                     case FolderKind.Settings:
-                        MsiWrapper.Properties.Settings.Default.LastSettingsFolder = exe;
+                        MsiWrapper.Properties.Settings.Default.LastSettingsFolder = folder;
                         break;
                     case FolderKind.Executable:
-                        MsiWrapper.Properties.Settings.Default.LastExecutableFolder = exe;
+                        MsiWrapper.Properties.Settings.Default.LastExecutableFolder = folder;
                         break;
                     case FolderKind.Msi:
-                        MsiWrapper.Properties.Settings.Default.LastMsiFolder = exe;
+                        MsiWrapper.Properties.Settings.Default.LastMsiFolder = folder;
                         break;
                     case FolderKind.Icon:
-                        MsiWrapper.Properties.Settings.Default.LastIconFolder = exe;
+                        MsiWrapper.Properties.Settings.Default.LastIconFolder = folder;
                         break;
                 }
 
@@ -1061,53 +1060,51 @@ public sealed partial class SettingsForm : Form
 
     private void buttonSaveSettings_Click(object sender, EventArgs e)
     {
-        string exe = string.Empty;
+        string settingsFileName = string.Empty;
 
-        if (SelectSaveFileName(ref exe, "Settings files (*.xml)|*.xml|All files (*.*)|*.*", FolderKind.Settings))
+        if (SelectSaveFileName(ref settingsFileName, "Settings files (*.xml)|*.xml|All files (*.*)|*.*", FolderKind.Settings))
         {
             Settings settings = GetSettingsFromForm();
-            settings.Save(exe);
+            settings.Save(settingsFileName);
 
             // The saved file path and the engine path are each quoted, so the copied command works
             // with paths that contain spaces.
-            string s2 = string.Format("\"{0}\" \"{1}\"", GetMsiWrapperEnginePath(), exe);
+            string commandLine = string.Format("\"{0}\" \"{1}\"", GetMsiWrapperEnginePath(), settingsFileName);
 
             if (_LicenseClient.IsRegistered())
             {
-                string s3 = string.Format("The settings were saved." + Environment.NewLine + Environment.NewLine + "The MSI package can be built from the command line with:\r\n{0}" + Environment.NewLine + Environment.NewLine + "Do you want to copy the command line to the clipboard?", s2);
+                string message = string.Format("The settings were saved." + Environment.NewLine + Environment.NewLine + "The MSI package can be built from the command line with:\r\n{0}" + Environment.NewLine + Environment.NewLine + "Do you want to copy the command line to the clipboard?", commandLine);
 
-                if (MessageBox.Show(this, s3, AssemblyInformation.Attributes.GetProduct(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                if (MessageBox.Show(this, message, AssemblyInformation.Attributes.GetProduct(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
                     Clipboard.Clear();
-                    Clipboard.SetText(s2);
+                    Clipboard.SetText(commandLine);
                 }
             }
             else
             {
-                string s3 = string.Format("The settings were saved. Building from the command line requires a license." + Environment.NewLine + Environment.NewLine + "The MSI package can be built from the command line with:\r\n{0}", s2);
+                string message = string.Format("The settings were saved. Building from the command line requires a license." + Environment.NewLine + Environment.NewLine + "The MSI package can be built from the command line with:\r\n{0}", commandLine);
 
-                MessageBox.Show(this, s3, AssemblyInformation.Attributes.GetProduct(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(this, message, AssemblyInformation.Attributes.GetProduct(), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }
     }
 
     private void buttonLoadSettings_Click(object sender, EventArgs e)
     {
-        MsiWrapper.Properties.Settings proj = MsiWrapper.Properties.Settings.Default;
+        string settingsFileName = string.Empty;
 
-        string exe = string.Empty;
-
-        if (EnsureFileExists("Load settings", ref exe, "Settings files (*.xml)|*.xml|All files (*.*)|*.*", FolderKind.Settings))
+        if (EnsureFileExists("Load settings", ref settingsFileName, "Settings files (*.xml)|*.xml|All files (*.*)|*.*", FolderKind.Settings))
         {
             // The folder is set again from the loaded path; EnsureFileExists has already saved it
             // as the remembered settings folder.
-            proj.LastSettingsFolder = Path.GetDirectoryName(exe);
+            MsiWrapper.Properties.Settings.Default.LastSettingsFolder = Path.GetDirectoryName(settingsFileName);
 
-            Settings settings = new Settings(_settingsFileName);
+            Settings settings = new Settings(_workFolder);
 
             // The settings are loaded into a fresh object rather than _Settings, so loading a file
             // never changes the object passed to the constructor.
-            settings.Load(exe, false, (CommandLineDictionary)null);
+            settings.Load(settingsFileName, false, null);
             LoadSettings(settings);
             this.ValidateChildren();
 
@@ -1127,19 +1124,19 @@ public sealed partial class SettingsForm : Form
 
     private void buttonOpenFolder_Click(object sender, EventArgs e)
     {
-        string exeTest = null;
+        string arguments = null;
         if (File.Exists(textBox_MsiFileName.Text))
         {
             // The "/select," argument makes Explorer open the folder with the MSI highlighted.
             // Without a built file, only the folder is opened.
-            exeTest = string.Format("/select,\"{0}\"", textBox_MsiFileName.Text);
+            arguments = string.Format("/select,\"{0}\"", textBox_MsiFileName.Text);
         }
         else if (!String.IsNullOrWhiteSpace(textBox_MsiFileName.Text) && Directory.Exists(Path.GetDirectoryName(textBox_MsiFileName.Text)))
         {
-            exeTest = string.Format("\"{0}\"", Path.GetDirectoryName(textBox_MsiFileName.Text));
+            arguments = string.Format("\"{0}\"", Path.GetDirectoryName(textBox_MsiFileName.Text));
         }
 
-        if (String.IsNullOrEmpty(exeTest))
+        if (String.IsNullOrEmpty(arguments))
         {
             MessageBox.Show("Build the MSI package first.", "Open folder", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             return;
@@ -1148,7 +1145,7 @@ public sealed partial class SettingsForm : Form
         Process.Start(new ProcessStartInfo()
         {
             FileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "explorer.exe"),
-            Arguments = exeTest,
+            Arguments = arguments,
             UseShellExecute = true
         });
     }
@@ -1306,12 +1303,12 @@ public sealed partial class SettingsForm : Form
         switch (status)
         {
             case UpdateStatus.NewVersionAvailable:
-                labelUpgradeWebsite.Image = ImageResources.GetBitmapNine();
+                labelUpgradeWebsite.Image = ImageResources.GetImgAdvanced128();
                 labelUpgradeWebsite.BackColor = SystemColors.Info;
                 labelUpgradeWebsite.LinkClicked += LabelHasNewVersion_NewVersionClick;
                 break;
             case UpdateStatus.UpToDate:
-                labelUpgradeWebsite.Image = ImageResources.GetBitmapOne();
+                labelUpgradeWebsite.Image = ImageResources.GetBarLeft();
                 labelUpgradeWebsite.BackColor = SystemColors.InactiveCaption;
                 labelUpgradeWebsite.LinkClicked += LabelHasNewVersion_NewVersionUpdateClick;
                 break;

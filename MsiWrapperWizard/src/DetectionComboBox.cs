@@ -11,14 +11,14 @@ internal sealed class DetectionComboBox : ComboBox
 
     /// <summary>
     /// Clears first so repeated calls do not duplicate items; the third item is added only when
-    /// includeRegistry is true.
+    /// includeExecutable is true.
     /// </summary>
-    public void PopulateItems(bool includeRegistry)
+    public void PopulateItems(bool includeExecutable)
     {
         base.Items.Clear();
         base.Items.Add(Strings.Get(-917741688));
         base.Items.Add(Strings.Get(-917741691));
-        if (includeRegistry)
+        if (includeExecutable)
         {
             base.Items.Add(Strings.Get(-917741676));
         }
